@@ -153,9 +153,9 @@ public class SplitContainer : Panel {
 
 	public void AddToPanel( Control control, PanelWho panel ) {
 		if (panel == PanelWho.First)
-			this.panel1.AddControl (control);
+			control.Parent = this.panel1;
 		else
-			this.panel2.AddControl (control);
+			control.Parent = this.panel2;
 	}
 
 	//METHODS

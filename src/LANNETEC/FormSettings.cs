@@ -42,6 +42,7 @@ namespace LANNETEC
             // width - 150 - 1.
             b.Position = new Position(p.Size.Width - b.Size.Width - 1, 1);
             b.Anchor = new Anchor(true, true, true, false);
+            b.OnClick += delegate (object sender) { Close(); };
 
             // Rows are filled once, when the GUI is prepared, so the table shows the settings as
             // they were then.

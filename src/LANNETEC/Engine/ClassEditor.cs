@@ -40,12 +40,12 @@ namespace LANNETEC.Engine
         {
             // Prepare subpanels
             Panel c3 = new Panel();
-            c3.Dock = Control.DockStyle.Top;
+            c3.Dock = DockStyle.Top;
             c3.Size.Height = 25;
             c3.BorderColor = ColorSchemes.BorderColorDarker;
 
             Panel c4 = new Panel();
-            c4.Dock = Control.DockStyle.Bottom;
+            c4.Dock = DockStyle.Bottom;
             c4.Size.Height = 25;
             c4.BorderColor = ColorSchemes.BorderColorDarker;
 
@@ -53,17 +53,17 @@ namespace LANNETEC.Engine
             infoLabel = new LANNETEC.OGUI.Label();
             infoLabel.Parent = c4;
             infoLabel.Size.Width = c4.Size.Width - 16;
-            infoLabel.Anchor = new Control.Anchor(true, true, true, true);
-            infoLabel.Position = new Control.Position(8, 5);
+            infoLabel.Anchor = new Anchor(true, true, true, true);
+            infoLabel.Position = new Position(8, 5);
 
             // We separate the hierarchy Tree View from the diagram...
-            LANNETEC.OGUI.SplitContainer c2 = new SplitContainer(SplitContainer.ModeType.Horizontal, 25f, SplitContainer.SizeType.Percentage, SplitContainer.PanelWho.First);
-            c2.Dock = Control.DockStyle.Fill;
+            SplitContainer c2 = new SplitContainer(SplitContainer.ModeType.Horizontal, 25f, SplitContainer.SizeType.Percentage, SplitContainer.PanelWho.First);
+            c2.Dock = DockStyle.Fill;
 
             // Diagram stuff
             diagramCanvas = new LANNETEC.OGUI.Panel();
             diagramCanvas.Parent = c2.GetPanel(SplitContainer.PanelWho.Second);
-            diagramCanvas.Dock = Control.DockStyle.Fill;
+            diagramCanvas.Dock = DockStyle.Fill;
             diagramCanvas.BackgroundColor = ColorSchemes.BackgroundColorDarker;
             diagramCanvas.SizeMode = Panel.SizeModeType.ScrollBars;
             diagramCanvas.IsEntityDiagramCanvas = true;
@@ -71,7 +71,7 @@ namespace LANNETEC.Engine
             // Attribute stuff
             attributeCanvas = new LANNETEC.OGUI.Panel();
             attributeCanvas.Parent = c2.GetPanel(SplitContainer.PanelWho.Second);
-            attributeCanvas.Dock = Control.DockStyle.Fill;
+            attributeCanvas.Dock = DockStyle.Fill;
             attributeCanvas.Size = c2.GetPanel(SplitContainer.PanelWho.Second).Size;
             attributeCanvas.BackgroundColor = ColorSchemes.BackgroundColorDarker;
             attributeCanvas.SizeMode = Panel.SizeModeType.Clip;
@@ -80,7 +80,7 @@ namespace LANNETEC.Engine
             // Method stuff
             methodCanvas = new LANNETEC.OGUI.Panel();
             methodCanvas.Parent = c2.GetPanel(SplitContainer.PanelWho.Second);
-            methodCanvas.Dock = Control.DockStyle.Fill;
+            methodCanvas.Dock = DockStyle.Fill;
             methodCanvas.Size = c2.GetPanel(SplitContainer.PanelWho.Second).Size;
             methodCanvas.BackgroundColor = ColorSchemes.BackgroundColorDarker;
             methodCanvas.SizeMode = Panel.SizeModeType.Clip;
@@ -89,11 +89,11 @@ namespace LANNETEC.Engine
             // Tree View stuff
             Panel c1 = new Panel();
             c1.Parent = c2.GetPanel(SplitContainer.PanelWho.First);
-            c1.Dock = Control.DockStyle.Fill;
+            c1.Dock = DockStyle.Fill;
 
             hierarchyTreeView = new LANNETEC.OGUI.TreeView();
             hierarchyTreeView.Parent = c1;
-            hierarchyTreeView.Dock = Control.DockStyle.Fill;
+            hierarchyTreeView.Dock = DockStyle.Fill;
             // The tree must exist before ReconstructFromData, which clears it and adds items. The
             // diagram canvas it fills is also created above.
             ReconstructFromData();
@@ -111,23 +111,23 @@ namespace LANNETEC.Engine
 
             // Class manipulation buttons...
             Button bAdd = new Button("Add class");
-            bAdd.Anchor = new Control.Anchor(true, true, false, false);
-            bAdd.Position = new Control.Position(3, 3);
+            bAdd.Anchor = new Anchor(true, true, false, false);
+            bAdd.Position = new Position(3, 3);
             bAdd.OnClick += BAdd_OnClick;
 
             Button bEdit = new Button("Edit class");
-            bEdit.Anchor = new Control.Anchor(true, true, false, false);
-            bEdit.Position = new Control.Position(bAdd.Position.X + bAdd.Size.Width + 3, 3);
+            bEdit.Anchor = new Anchor(true, true, false, false);
+            bEdit.Position = new Position(bAdd.Position.X + bAdd.Size.Width + 3, 3);
             bEdit.OnClick += BEdit_OnClick;
 
             Button bRemove = new Button("Remove class");
-            bRemove.Anchor = new Control.Anchor(true, true, false, false);
-            bRemove.Position = new Control.Position(bEdit.Position.X + bEdit.Size.Width + 3, 3);
+            bRemove.Anchor = new Anchor(true, true, false, false);
+            bRemove.Position = new Position(bEdit.Position.X + bEdit.Size.Width + 3, 3);
             bRemove.OnClick += BRemove_OnClick;
 
             toolsClasses = new Panel(c3);
             toolsClasses.Size = new Size(bAdd.Size.Width + bRemove.Size.Width + bEdit.Size.Width + 12, c3.Size.Height);
-            toolsClasses.Dock = Control.DockStyle.Right;
+            toolsClasses.Dock = DockStyle.Right;
             bAdd.Parent = toolsClasses;
             bEdit.Parent = toolsClasses;
             bRemove.Parent = toolsClasses;
@@ -141,35 +141,35 @@ namespace LANNETEC.Engine
             // The table width matches the canvas, and the anchors on all four sides make it resize
             // with the canvas.
             attributeTable.Size.Width = attributeCanvas.Size.Width;
-            attributeTable.Anchor = new Control.Anchor(true, true, true, true);
+            attributeTable.Anchor = new Anchor(true, true, true, true);
             attributeTable.BackgroundColor = ColorSchemes.BackgroundColor;
             attributeTable.OnDoubleClick += AttributeTable_OnDoubleClick;
 
             methodTable = new Table(new string[] { "Method Record" });
             methodTable.Parent = methodCanvas;
             methodTable.Size.Width = methodCanvas.Size.Width;
-            methodTable.Anchor = new Control.Anchor(true, true, true, true);
+            methodTable.Anchor = new Anchor(true, true, true, true);
             methodTable.BackgroundColor = ColorSchemes.BackgroundColor;
 
             // Attribute manipulation buttons
             Button aadd = new Button("Add attribute");
-            aadd.Anchor = new Control.Anchor(true, true, false, false);
-            aadd.Position = new Control.Position(3, 3);
+            aadd.Anchor = new Anchor(true, true, false, false);
+            aadd.Position = new Position(3, 3);
             aadd.OnClick += AAdd_OnClick;
 
             Button aedit = new Button("Edit attribute");
-            aedit.Anchor = new Control.Anchor(true, true, false, false);
-            aedit.Position = new Control.Position(aadd.Position.X + aadd.Size.Width + 3, 3);
+            aedit.Anchor = new Anchor(true, true, false, false);
+            aedit.Position = new Position(aadd.Position.X + aadd.Size.Width + 3, 3);
             aedit.OnClick += AEdit_OnClick;
 
             Button aremove = new Button("Remove attribute");
-            aremove.Anchor = new Control.Anchor(true, true, false, false);
-            aremove.Position = new Control.Position(aedit.Position.X + aedit.Size.Width + 3, 3);
+            aremove.Anchor = new Anchor(true, true, false, false);
+            aremove.Position = new Position(aedit.Position.X + aedit.Size.Width + 3, 3);
             aremove.OnClick += ARemove_OnClick;
 
             toolsAttributes = new Panel(c3);
             toolsAttributes.Size = new Size(aadd.Size.Width + aremove.Size.Width + aedit.Size.Width + 12, c3.Size.Height);
-            toolsAttributes.Dock = Control.DockStyle.Right;
+            toolsAttributes.Dock = DockStyle.Right;
             toolsAttributes.Visible = false;
             aadd.Parent = toolsAttributes;
             aedit.Parent = toolsAttributes;
@@ -236,9 +236,9 @@ namespace LANNETEC.Engine
             // Only public methods that carry Engine.Attributes.MethodInfo are listed. This is the
             // project's attribute, not System.Reflection.MethodInfo, even though both names appear
             // here.
-            MethodInfo[] possible = (from w in t.GetMethods() where w.GetCustomAttributes(typeof(Engine.Attributes.MethodInfo), false).Length > 0 select w).ToArray();
+            System.Reflection.MethodInfo[] possible = (from w in t.GetMethods() where w.GetCustomAttributes(typeof(Engine.MethodInfo), false).Length > 0 select w).ToArray();
 
-            foreach(MethodInfo mi in possible)
+            foreach(System.Reflection.MethodInfo mi in possible)
             {
                 string parameters = "";
                 foreach (ParameterInfo pi in mi.GetParameters())
@@ -248,7 +248,7 @@ namespace LANNETEC.Engine
                     if (parameters != "") parameters += ", ";
                     parameters += pi.ParameterType;
                 }
-                Engine.Attributes.MethodInfo description = (Engine.Attributes.MethodInfo)Attribute.GetCustomAttribute(mi, typeof(Engine.Attributes.MethodInfo));
+                Engine.MethodInfo description = (Engine.MethodInfo)Attribute.GetCustomAttribute(mi, typeof(Engine.MethodInfo));
                 if (description == null) continue;
                 methodTable.AddRow(new List<string>()
                 {
@@ -513,12 +513,12 @@ namespace LANNETEC.Engine
                         entityDiagrams.Add(de);
                         if (cl.diagramX == -1 || cl.diagramY == -1)
                         {
-                            de.Position = new Control.Position(counter, counter);
+                            de.Position = new Position(counter, counter);
                             counter += 25;
                         }
                         else
                         {
-                            de.Position = new Control.Position(cl.diagramX, cl.diagramY);
+                            de.Position = new Position(cl.diagramX, cl.diagramY);
                         }
 
                         if (foundParent != null)

@@ -7,7 +7,6 @@ using UnityEngine;
 using LANNETEC.OGUI;
 using System.Xml.Serialization;
 using System.IO;
-using LANNETEC.Editor;
 
 namespace LANNETEC.Engine 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEditor;
-using UnityEditor.SceneManagement;
 using System.Runtime;
 using LANNETEC.OGUI;
 

@@ -31,7 +31,7 @@ namespace LANNETEC.Engine
                 var path = SceneUtility.GetScenePathByBuildIndex(i);
                 // Only the file name is shown and used as the value, so two build scenes with the
                 // same name in different folders give identical entries.
-                string name = Path.GetFileNameWithoutExtension(path);
+                string name = System.IO.Path.GetFileNameWithoutExtension(path);
                 sceneCombo.Add(name, name, false);
             }
         }

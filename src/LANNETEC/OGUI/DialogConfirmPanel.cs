@@ -44,6 +44,11 @@ namespace LANNETEC.OGUI {
 
         }
 
+        public DialogConfirmPanel(Window window, Rect position, string ok)
+        {
+            this.Init(window, position, ok, null);
+        }
+
         public DialogConfirmPanel(Window window, Rect position, string ok, string cancel)
         {
             this.Init(window, position, ok, cancel);
