@@ -47,10 +47,6 @@ namespace LANNETEC.Tests
             }
         }
 
-        public static void Open()
-        {
-        }
-
         /// <summary>Closes every open window, so that no window of another test leaks in.</summary>
         public static void CloseWindows()
         {
@@ -133,7 +129,8 @@ namespace LANNETEC.Tests
     {
         protected ProjectTest()
         {
-            Project.Open();
+            // Reading the folder runs Project's static constructor first.
+            _ = Project.Folder;
         }
     }
 }
