@@ -78,6 +78,8 @@ namespace LANNETEC.Tests
         public void Job04_EditClass_FromTreeDoubleClick_SavesTheFilledInDialog()
         {
             ClassManager.Create("J04 Mage", "J04Mage", "", "Old text", false);
+            // The new name sorts after this one, so the edited class's row moves.
+            ClassManager.Create("J04 Nomad", "J04Nomad", "", "", false);
             Host.RunMenu("Unity++/Class Editor");
 
             Host.DoubleClick(Find("tree", "J04 Mage"));
@@ -176,12 +178,16 @@ namespace LANNETEC.Tests
         public void Job08_ClassMethods_ListsTheMarkedMethodsOfTheCompiledClass()
         {
             ClassManager.Create("J08 Trida", "testovaci_trida", "", "", true);
+            ClassManager.Create("J08 Uncompiled", "J08Uncompiled", "", "", false);
             Host.RunMenu("Unity++/Class Editor");
             Host.Click(Find("tree", "J08 Trida"));
 
             Host.Select("toolbar:1", "Methods");
 
             Assert.Contains("button \"System.Int32 injure (System.Int32) - Zrani jednotku, jejiz zivoty klesnou.\"", Lines());
+            // A class not compiled yet has no type to list methods of.
+            Assert.DoesNotContain("error:", Printed(() => Host.Click(Find("tree", "J08 Uncompiled"))));
+            Assert.DoesNotContain(Lines(), l => l.Contains("injure"));
         }
 
         [Fact]
@@ -241,6 +247,14 @@ namespace LANNETEC.Tests
             PropertyBool values = Read(stored);
             Assert.True(values.Get(0));
             Assert.False(values.Get(1));
+            Assert.Contains("button \"True, False\"", Lines());
+
+            // Closing the values window without Done keeps what was stored.
+            Host.DoubleClick(Find("button", "J10 Flags"));
+            Host.Click("CheckBox");
+            Host.Focused.Close();
+            Host.Frame();
+            Assert.True(Read(stored).Get(0));
             Assert.Contains("button \"True, False\"", Lines());
         }
 

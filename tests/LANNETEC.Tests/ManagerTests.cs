@@ -158,6 +158,11 @@ namespace LANNETEC.Tests
             Assert.False(PropertyManager.PropertyExists("PmRemove", "pm_gone"));
             Assert.DoesNotContain(PropertyManager.DB.database, r => r.machineClassName == "PmRemove" && r.machinePropertyName == "pm_gone");
             Assert.Equal("", Read(PropertyManager.GetPropertyByMachineName("PmRemove", "pm_left")).ValuePropagation);
+
+            // Removing all of a class's attributes asks nothing.
+            PropertyManager.Create(Bool("PM Other", "pm_other"), "PmRemove", BoolType);
+            Assert.DoesNotContain("dialog:", Printed(() => PropertyManager.RemoveAll("PmRemove")));
+            Assert.Empty(PropertyManager.PropertiesOfClass("PmRemove"));
         }
 
         [Fact]
@@ -187,10 +192,14 @@ namespace LANNETEC.Tests
             ClassManager.Create("TM Prep", "TmPrep", "TmPrepBase", "", false);
             PropertyManager.Create(Bool("TM Kept", "tm_kept"), "TmPrepBase", BoolType);
             PropertyManager.Create(Bool("TM Dropped", "tm_dropped"), "TmPrep", BoolType);
+            // A name defined again in the child: the template gets one copy, of the nearest definition.
+            PropertyManager.Create(Bool("TM Twice Base", "tm_twice"), "TmPrepBase", BoolType);
+            PropertyManager.Create(Bool("TM Twice", "tm_twice"), "TmPrep", BoolType);
             TemplateManager.Create("TM Prep T", "TmPrepT", "TmPrep");
             TemplateRecord template = TemplateManager.GetTemplateByMachineName("TmPrepT");
             TemplateManager.PrepareAttributes(template);
-            Assert.Equal(new[] { "tm_dropped", "tm_kept" }, template.PropertyRecords.Select(r => r.PropertyMachineName).OrderBy(n => n));
+            Assert.Equal(new[] { "tm_dropped", "tm_kept", "tm_twice" }, template.PropertyRecords.Select(r => r.PropertyMachineName).OrderBy(n => n));
+            Assert.Equal("TM Twice", Read(template.PropertyRecords.Single(r => r.PropertyMachineName == "tm_twice")).Name);
             PropertyRecord kept = template.PropertyRecords.Single(r => r.PropertyMachineName == "tm_kept");
             PropertyBool value = Read(kept);
             value.Set(true);
@@ -202,7 +211,8 @@ namespace LANNETEC.Tests
             PropertyManager.Edit(definition, "tm_kept", "TmPrepBase", BoolType);
             TemplateManager.PrepareAttributes(template);
 
-            PropertyBool after = Read(Assert.Single(template.PropertyRecords));
+            Assert.Equal(new[] { "tm_kept", "tm_twice" }, template.PropertyRecords.Select(r => r.PropertyMachineName).OrderBy(n => n));
+            PropertyBool after = Read(template.PropertyRecords.Single(r => r.PropertyMachineName == "tm_kept"));
             Assert.Equal(new object[] { "tm_kept", "Changed", true }, new object[] { after.MachineName, after.Description, after.Get() });
             Assert.False(File.Exists("Assets/Unity++ Game/CACHE/Templates/TmPrepT/tm_dropped.asset"));
         }

@@ -54,6 +54,10 @@ namespace LANNETEC.Tests
             PropertyBool two = Bool("PB Two", "pb_two", false, 2);
             two.Set(true, 1);
             PropertyBool many = Bool("PB Many", "pb_many", true, 12);
+            // A new property, as the type picker creates it, has no values yet.
+            PropertyBool created = new PropertyBool();
+            created.Set(true);
+            Assert.Equal(new[] { "0", "True" }, created.Pack());
 
             Assert.Equal(new[] { true, false }, new[] { unlimited.Get(7), unlimited.Get(3) });
             Assert.Throws<Exception>(() => two.Set(true, 2));

@@ -184,7 +184,7 @@ namespace LANNETEC.Engine
         {
             // The row's Tag holds the attribute machine name, set in LoadAttributes. Title rows
             // added by AddTitle carry no tag from this code.
-            if (attributeTable.SelectedRow == -1) return;
+            if (attributeTable.SelectedRow == -1 || attributeTable.SelectedRow >= attributeTable.Rows.Count) return;
             TreeView.TreeViewItem t = hierarchyTreeView.SelectedItem;
             string attribMachineName = attributeTable.Rows[attributeTable.SelectedRow].Tag;
             if (t != null)
@@ -230,9 +230,10 @@ namespace LANNETEC.Engine
             // The runtime type is looked up as the configured output namespace plus the machine
             // name. For example, with the default setting, class "Hero" resolves to
             // "LANNETEC.Game.Hero". Type.GetType returns null when the generated type isn't in a loaded
-            // assembly it searches.
+            // assembly it searches, and then no methods are listed.
             string typ = Settings.GetOrSet("LANNETEC_Output_Namespace", "LANNETEC.Game") + "." + machine;
             Type t = Type.GetType(typ);
+            if (t == null) return;
             // Only public methods that carry Engine.Attributes.MethodInfo are listed. This is the
             // project's attribute, not System.Reflection.MethodInfo, even though both names appear
             // here.
@@ -305,9 +306,9 @@ namespace LANNETEC.Engine
         // Modal stuff
         private void ClassEditor_OnModalReturn(LANNETEC.OGUI.DialogResult result, System.Type windType, object wind)
         {
-            // Class dialogs are handled only on OK. In Edit mode the previously selected item is
-            // reselected by tree id. In Create mode the old selection is expanded and the newly
-            // created class is selected by name.
+            // Class dialogs are handled only on OK. In Edit mode the edited class is reselected by
+            // its machine name, as its row may have moved. In Create mode the old selection is
+            // expanded and the newly created class is selected by name.
             if (result == DialogResult.OK && windType == typeof(ClassEditorEdit))
             {
                 // Update data on screen
@@ -316,7 +317,7 @@ namespace LANNETEC.Engine
                 hierarchyTreeView.Refresh();
                 if (cee.Mode == ClassEditorEdit.EditorEditMode.Edit)
                 {
-                    hierarchyTreeView.SelectByInternalId(lastSelectedBackupId);
+                    hierarchyTreeView.SelectByMychineName(ClassManager.LastManipulatedClassName);
                 } else
                 {
                     if (lastSelectedBackupId != -1)
@@ -771,6 +772,7 @@ namespace LANNETEC.Engine
                 lastAttType.FullName
             );
             LoadAttributes(d.machineName);
+            ScriptableObject.DestroyImmediate(lastAttRecord);
         }
 
         // Checks if the class and attribute is correctly identified.
@@ -796,7 +798,7 @@ namespace LANNETEC.Engine
         {
             if (!SelectedClassAndAttribute(out ClassRecord d, out PropertyRecord b)) return;
             // The window edits a clone, so cancelling leaves the stored property untouched. The
-            // clone is destroyed on cancel.
+            // clone is destroyed on cancel and after a save.
             PropertyRecord clone = PropertyManager.ClonedProperty(b);
             PropertyBase prop = PropertyBase.FromSerialized(clone.PropertyType, clone.PropertySerialized);
             lastAttType = Type.GetType(b.PropertyType);
@@ -831,6 +833,7 @@ namespace LANNETEC.Engine
                 lastAttType.FullName
             );
             LoadAttributes(lastAttRecord.ClassMachineName);
+            ScriptableObject.DestroyImmediate(lastAttRecord);
         }
     }
 }

@@ -689,10 +689,16 @@ namespace LANNETEC.Engine
                 // headers.
                 sw.NewLine = n;
                 Log("Generating class file: " + savePath);
-                GenerateClassFile(sw, cls);
-                Log("Closing stream: " + savePath);
-                sw.Close();
-                sw.Dispose();
+                try
+                {
+                    GenerateClassFile(sw, cls);
+                }
+                finally
+                {
+                    Log("Closing stream: " + savePath);
+                    sw.Close();
+                    sw.Dispose();
+                }
 
                 Log("Importing Asset into Asset database.");
                 // Each file is imported as soon as it is closed, so Unity sees it before the batch
@@ -733,10 +739,16 @@ namespace LANNETEC.Engine
                 StreamWriter sw = new StreamWriter(savePath, false);
                 sw.NewLine = n;
                 Log("Generating template file: " + savePath);
-                GenerateTemplateFile(sw, tmp);
-                Log("Closing stream: " + savePath);
-                sw.Close();
-                sw.Dispose();
+                try
+                {
+                    GenerateTemplateFile(sw, tmp);
+                }
+                finally
+                {
+                    Log("Closing stream: " + savePath);
+                    sw.Close();
+                    sw.Dispose();
+                }
 
                 Log("Importing Asset into Asset database.");
                 AssetDatabase.ImportAsset(savePath);

@@ -69,7 +69,7 @@ namespace LANNETEC.Engine
             compile.AutoSize = false;
             compile.Anchor = new Anchor(true, true, false, true);
             compile.Position = new Position(10, 40);
-            compile.Size = new Size(width - 10, 60);
+            compile.Size = new Size(width - 20, 60);
             compile.OnClick += B_OnClick;
 
             // Points the compiler at this box, so output from later compilations shows in the open

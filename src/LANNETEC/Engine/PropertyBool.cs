@@ -23,7 +23,7 @@ namespace LANNETEC.Engine
         [XmlIgnore]
         public bool DefaultValue = false;
 
-        private Dictionary<int, bool> data;
+        private Dictionary<int, bool> data = new Dictionary<int, bool>();
 
         private CheckBox defBox;
         private CheckBox valBox;
@@ -179,8 +179,8 @@ namespace LANNETEC.Engine
             int maxElements = 0;
             string returnValue = "";
             string postFix = "";
-            // When shortening, ten or fewer values are listed in full; more than ten, or zero, go
-            // to the branch below, so zero values display as "...".
+            // When shortening, ten or fewer values are listed in full; more than ten, or zero (no
+            // limit), go to the branch below, which lists the first ten and "...".
             if (shorten == false || (ValueCount <= 10 && ValueCount != 0))
             {
                 maxElements = ValueCount;

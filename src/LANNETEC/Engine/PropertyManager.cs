@@ -289,7 +289,7 @@ namespace LANNETEC.Engine {
             // Each removal skips the dialog and clears dependant links; the list is built
             // beforehand, so removing entries does not disturb the loop.
             foreach (var v in inClass) 
-                Remove(machineClassName, v.Key.machinePropertyName, true, true);
+                Remove(machineClassName, v.Key.machinePropertyName, false, true);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace LANNETEC.Engine
 		float height = 500;
 		Panel buttonHolder;
 		
-		List<Button> buttons = new List<Button>();
+		List<Inline> buttons = new List<Inline>();
 		
 		public SceneTools ()
 			: base ()
@@ -65,7 +65,7 @@ namespace LANNETEC.Engine
 				if (button.Parent != null)
 					button.Parent.RemoveControl (button);
 
-			buttons = new List<Button> ();
+			buttons = new List<Inline> ();
 
 			if (SelectedTemplateType == null)
 				return;
@@ -93,11 +93,12 @@ namespace LANNETEC.Engine
 				List<TemplateRecord> temps = cat.Value;
 				temps.Sort ((x, y) => x.TemplateName.CompareTo (y.TemplateName));
 				
-				// The label is created but never given a parent, so category headings do not show
-				// and the buttons of all categories appear as one run.
+				// A category with a name gets a heading above its buttons; it is removed with them.
 				if (cat.Key != "") {
 					Label lLab = new Label (cat.Key);
+					lLab.Parent = buttonHolder;
 					lLab.Dock = DockStyle.Top;
+					buttons.Add (lLab);
 				}
 				
 				foreach (TemplateRecord r in temps)

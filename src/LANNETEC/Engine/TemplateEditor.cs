@@ -264,7 +264,7 @@ namespace LANNETEC.Engine
 		
 		/// <summary>
 		/// Editor dialog results refresh the tree and reselect the last template the manager
-		/// touched, whatever its category. Attribute dialog results are written back: the edited
+		/// touched, whatever its category. Attribute dialogs closed with Done are written back: the edited
 		/// PropertyBase is serialized into its record, both assets are marked dirty and saved, and
 		/// then the table is reloaded.
 		/// </summary>
@@ -277,7 +277,7 @@ namespace LANNETEC.Engine
 				}
 			}
 			
-			if (childType == typeof(PropertyWindowInstanceValues)) {
+			if (childType == typeof(PropertyWindowInstanceValues) && result == DialogResult.OK) {
 				AssetDatabase.Refresh ();
 				
 				// This relies on EditAttribute having stored all three lastEdited fields before it

@@ -183,6 +183,9 @@ namespace LANNETEC.Engine
 				string path = NameToPath (machineName, false);
 				AssetDatabase.CreateAsset (newTemplateInstance, path);
 				AssetDatabase.DeleteAsset (NameToPath (rec.TemplateMachineName, false));
+				// The property copies' folder is named after the template, so it moves too.
+				if(Directory.Exists(OutputCachePath + "/" + oldName))
+					AssetDatabase.MoveAsset (OutputCachePath + "/" + oldName, OutputCachePath + "/" + machineName);
 				// The old in-memory object is destroyed, so the caller's rec reference is invalid
 				// after a rename.
 				UnityEngine.Object.DestroyImmediate(rec);
@@ -298,6 +301,12 @@ namespace LANNETEC.Engine
 					}
 				}
 
+				// A copy that blends with no definition (its type changed) is replaced by a new one.
+				if(outProperty == null) {
+					toDelete.Add (pRec);
+					continue;
+				}
+
 				pRec.PropertySerialized = outProperty.ToSerialized(pRec.PropertyType);
 				EditorUtility.SetDirty(pRec);
 				toUpdate.Add (pRec);
@@ -330,6 +339,8 @@ namespace LANNETEC.Engine
 				AssetDatabase.CreateAsset(record2, NameToPathProperty(record.TemplateMachineName, par.PropertyMachineName, false));
 				
 				record.PropertyRecords.Add (record2);
+				// The nearest definition of a name wins; a farther one of the same name is skipped.
+				toUpdate.Add (record2);
 				EditorUtility.SetDirty(record2);
 			}
 			
