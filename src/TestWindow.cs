@@ -196,8 +196,8 @@ public class TestWindow : EditorWindow
     {
 
         // The GUI is built lazily on the first OnGUI call, because the static canvas is null until
-        // then.
-        if (windowCanvas == null)
+        // then, and again when the canvas belongs to an earlier, closed window.
+        if (windowCanvas == null || windowCanvas.WindowParent != this)
             PrepareGUI();
 
 

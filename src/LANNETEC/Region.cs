@@ -37,14 +37,15 @@ namespace LANNETEC
 				// Copies the old coordinates before the field is replaced, so the event gets the
 				// previous values.
 				Position p = new Position (oldPosition.X, oldPosition.Y);
+				oldPosition.PositionChanged -= Position_PositionChanged;
 				oldPosition = newPos;
 				
 				// parameters: old X, old Y, old width, old height, new X, new Y, new width, new height
 				if (RegionChanged != null)
 					RegionChanged (p.X, p.Y, oldSize.Width, oldSize.Height, newPos.X, newPos.Y, oldSize.Width, oldSize.Height);
 				
-				// Handlers on the replaced Position are not removed, so changes to it still raise
-				// this event.
+				// The replaced Position was unsubscribed above, so only the new one raises this
+				// event.
 				newPos.PositionChanged += new Position.PositionChangedHandler (Position_PositionChanged);
 			}
 		}
@@ -53,13 +54,13 @@ namespace LANNETEC
 		{
 			if (newSize.Width != oldSize.Width || newSize.Height != oldSize.Height) {
 				Size s = new Size (oldSize.Width, oldSize.Height);
+				oldSize.SizeChanged -= Size_SizeChanged;
 				oldSize = newSize;
 				
 				if (RegionChanged != null)
 					RegionChanged (oldPosition.X, oldPosition.Y, s.Width, s.Height, oldPosition.X, oldPosition.Y, newSize.Width, newSize.Height);
 				
-				// Handlers on the replaced Size are not removed, so changes to it still raise this
-				// event.
+				// The replaced Size was unsubscribed above, so only the new one raises this event.
 				newSize.SizeChanged += new Size.SizeChangedHandler (Size_SizeChanged);
 			}
 		}

@@ -36,6 +36,25 @@ namespace LANNETEC.Tests
         }
 
         [Fact]
+        public void ComboBox_EmptyLabel_KeepsTheSelectedItem()
+        {
+            Assert.Equal("KEY_1", new ComboBox("<None>", new[] { "A", "B", "C" }, "KEY_1").SelectedKey);
+
+            ComboBox box = new ComboBox(new[] { "A", "B" }, "KEY_0");
+            int changes = 0;
+            box.OnChange += sender => changes++;
+            box.EmptyLabel = "<None>";
+            Assert.Equal("KEY_0", box.SelectedKey);
+            box.EmptyLabel = "";
+            Assert.Equal(new object[] { "KEY_0", 0 }, new object[] { box.SelectedKey, changes });
+
+            box.EmptyLabel = "<None>";
+            box.SelectedKey = "KEY_1";
+            box.Remove("KEY_1");
+            Assert.Equal("A", box.SelectedText);
+        }
+
+        [Fact]
         public void NumBox_ClampsIntoItsRange()
         {
             NumBox box = new NumBox(500, 10, 100);
@@ -112,6 +131,16 @@ namespace LANNETEC.Tests
             Assert.Equal(new[] { 10f, 20f }, new[] { docked.Position.X, docked.Size.Width });
             parent.Size.Width = 300;
             Assert.Equal(110f, right.Position.X);
+
+            Size replaced = parent.Size;
+            parent.Size = new Size(320, 140);
+            replaced.Width = 400;
+            Assert.Equal(130f, right.Position.X);
+
+            Panel grandchild = Child(right, new Anchor(true, true, false, false));
+            parent.PreparingSize = true;
+            right.Size = new Size(60, 20);
+            Assert.Equal(10f, grandchild.Position.X);
         }
 
         private static Panel Child(Panel parent, Anchor anchor)
@@ -122,6 +151,51 @@ namespace LANNETEC.Tests
             child.Size = new Size(20, 20);
             child.Anchor = anchor;
             return child;
+        }
+
+        [Fact]
+        public void Panel_Disabled_RestoresTheGuiStateItFound()
+        {
+            EnabledProbe probe = new EnabledProbe();
+            probe.Enabled = false;
+            new Panel(probe);
+            Panel empty = new Panel();
+            empty.Enabled = false;
+            empty.Size = new Size(0, 0);
+            Region area = new Region(0, 0, 200, 200);
+
+            probe.Draw(ref area);
+            empty.Draw(ref area);
+
+            Assert.False(probe.SeenEnabled);
+            Assert.True(UnityEngine.GUI.enabled);
+        }
+
+        /// <summary>Notes GUI.enabled when its own content is drawn, which comes after its children.</summary>
+        private class EnabledProbe : Panel
+        {
+            public bool SeenEnabled;
+
+            public EnabledProbe()
+            {
+                InheritedContent = () => SeenEnabled = UnityEngine.GUI.enabled;
+            }
+        }
+
+        [Fact]
+        public void TreeView_AddItemUnderAParent_TakesARootItemOutOfTheRoots()
+        {
+            TreeView tree = new TreeView();
+            TreeView.TreeViewItem a = new TreeView.TreeViewItem("tv_a", "A");
+            TreeView.TreeViewItem b = new TreeView.TreeViewItem("tv_b", "B");
+            tree.AddItem(a);
+            tree.AddItem(b);
+
+            tree.AddItem(b, a);
+            tree.Refresh();
+            tree.SelectByInternalId(1);
+
+            Assert.Same(b, tree.SelectedItem);
         }
 
         [Fact]

@@ -157,9 +157,9 @@ namespace LANNETEC.OGUI
         
 
         /// <summary>
-        /// Keeps the "__NONE__" entry and the selection in step: clearing the label removes entry
-        /// 0, setting it where there was none inserts one, and changing it replaces entry 0 in
-        /// place.
+        /// Keeps the "__NONE__" entry in step: clearing the label removes entry 0, setting it where
+        /// there was none inserts one, and changing it replaces entry 0 in place. The selection
+        /// counts only real items, so it stays as it is.
         /// </summary>
         private void changeCaption(string newCaption) 
         {
@@ -171,19 +171,11 @@ namespace LANNETEC.OGUI
             if (newCaption == "")
             {
                 captions.RemoveAt(0);
-                if (SelectedIndex > -1)
-                {
-                    SelectedIndex--;
-                }
                 emptyLabel = "";
             }
             else if (emptyLabel == "")
             {
                 captions.Insert(0, new KeyValuePair<string, string>("__NONE__", newCaption));
-                if (SelectedIndex > -1)
-                {
-                    SelectedIndex++;
-                }
             }
             else
             {
@@ -196,8 +188,8 @@ namespace LANNETEC.OGUI
 
         /// <summary>
         /// Clear runs while emptyLabel is still empty, so no "__NONE__" entry is added there. The
-        /// selected key is looked up before the empty entry is inserted, which is why the index is
-        /// then moved up by one.
+        /// selected key is looked up before the empty entry is inserted; the index counts only
+        /// real items, so the insert does not move it.
         /// </summary>
         private void Init(List<KeyValuePair<string, string>> data, string selectedKey, string emptyCaption) 
         {
@@ -219,11 +211,6 @@ namespace LANNETEC.OGUI
                 captions.Insert(0, new KeyValuePair<string, string>("__NONE__", emptyCaption));
 
                 emptyLabel = emptyCaption;
-
-                if (SelectedIndex > -1)
-                {
-                    SelectedIndex++;
-                }
             }
 
             this.InheritedContent = this.DrawInherited;
@@ -397,7 +384,7 @@ namespace LANNETEC.OGUI
             foreach (KeyValuePair<string, string> item in captions) {
                 if (item.Key == key)
                 {
-                    if (_selectedIndex >= current)
+                    if (_selectedIndex >= (emptyLabel == "" ? current : current - 1))
                     {
                         _selectedIndex--;
                     }
@@ -444,8 +431,7 @@ namespace LANNETEC.OGUI
         {
             if (_selectedIndex > -1)
             {
-                KeyValuePair<string, string> sel = captions.ElementAt(_selectedIndex);
-                return new GUIContent(sel.Value);
+                return new GUIContent(SelectedText);
             }
             else 
             {

@@ -101,12 +101,12 @@ namespace LANNETEC.OGUI
 		}
 
 		public void BringToFront(Control control) {
-			int maxNumber = 0;
+			int maxNumber = -1;
 			
 			foreach(Control c in Controls) {
 				if(c.Order > control.Order)
 					c.Order -= 1;
-				if(c.Order > maxNumber)
+				if(c != control && c.Order > maxNumber)
 					maxNumber = c.Order;
 			}
 			

@@ -195,6 +195,7 @@ namespace LANNETEC.OGUI
                 newAnchor.Bottom != oldAnchor.Bottom)
             {
                 Anchor oldVal = new Anchor(oldAnchor.Top, oldAnchor.Right, oldAnchor.Bottom, oldAnchor.Left);
+                oldAnchor.AnchorChanged -= NewAnchor_AnchorChanged;
                 oldAnchor = newAnchor;
                 if (AnchorChanged != null)
                 {
@@ -287,6 +288,7 @@ namespace LANNETEC.OGUI
                 newSize.Height != oldSize.Height)
             {
                 Size oldVal = new Size(oldSize.Width, oldSize.Height);
+                oldSize.SizeChanged -= NewSize_SizeChanged;
                 oldSize = newSize;
                 if (SizeChanged != null)
                 {
@@ -305,7 +307,7 @@ namespace LANNETEC.OGUI
         /// </summary>
         private void ResizeTellChildren(float oldWidth, float oldHeight, float newWidth, float newHeight)
         {
-            if (preparingSize)
+            if (PreparingSize)
             {
                 return;
             }
@@ -373,6 +375,7 @@ namespace LANNETEC.OGUI
                 newPos.Y != oldPosition.Y)
             {
                 Position oldVal = new Position(oldPosition.X, oldPosition.Y);
+                oldPosition.PositionChanged -= NewPos_PositionChanged;
                 oldPosition = newPos;
                 if (PositionChanged != null)
                 {

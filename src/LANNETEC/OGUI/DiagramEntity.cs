@@ -180,9 +180,8 @@ namespace LANNETEC.OGUI {
             this.Size = new Size(175, 85);
             this.PositionChanged += DiagramEntity_PositionChanged;
 
-            // This edits the shared skin's window style itself, so every IMGUI window using that
-            // style draws a bold title.
-            this.titleStyle = GUI.skin.window;
+            // A copy of the skin's window style, so only the nodes draw a bold title.
+            this.titleStyle = new GUIStyle(GUI.skin.window);
             this.titleStyle.fontStyle = FontStyle.Bold;
         }
 

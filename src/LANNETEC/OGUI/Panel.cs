@@ -154,6 +154,9 @@ public class Panel : Control
                 }
                 tex.Apply();
             }
+            if (this.style.normal.background != null) {
+                UnityEngine.Object.DestroyImmediate(this.style.normal.background);
+            }
             this.style.normal.background = tex;
         }
 
@@ -202,8 +205,9 @@ public class Panel : Control
                 return; 
             }
 
-            // Disables the GUI when this panel or its direct parent is disabled; it is turned back
-            // on at the end of Draw.
+            // Disables the GUI when this panel or its direct parent is disabled; the state it had
+            // before is restored at the end of Draw.
+            bool wasEnabled = GUI.enabled;
             if (!this.Enabled || (!(this.Parent == null) && !(this.Parent as Panel).Enabled)) {
                 GUI.enabled = false;
             }
@@ -267,6 +271,7 @@ public class Panel : Control
 
             // Returning here skips BeginArea, so no matching EndArea call is owed.
             if (this.Size.Width <= 0 || this.Size.Height <= 0) {
+                GUI.enabled = wasEnabled;
                 return;
             }
 
@@ -337,8 +342,8 @@ public class Panel : Control
             }
             GUILayout.EndArea();
 
-            // Always turns the GUI back on, even if it was off before this panel was drawn.
-            GUI.enabled = true;
+            // Restores the state from before this panel, so a disabled parent stays disabled.
+            GUI.enabled = wasEnabled;
             
 
         }

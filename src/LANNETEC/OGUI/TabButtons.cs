@@ -48,6 +48,8 @@ namespace LANNETEC.OGUI {
 
 		public void SetButtons( IList<String> buttons ) {
 			this._buttons = new List<String>(buttons);
+			if (this._selected >= this._buttons.Count)
+				this.Select (this._buttons.Count - 1);
 			this.RecomputeBackdrop ();
 		}
 
@@ -55,6 +57,8 @@ namespace LANNETEC.OGUI {
 			// Tabs are treated as equal width; an empty button list divides by zero and gives a
 			// float infinity, which then fails the width check below.
 			float width = this.Size.Width / this._buttons.Count;
+			if (backdropSkin != null && backdropSkin.normal.background != null)
+				UnityEngine.Object.DestroyImmediate (backdropSkin.normal.background);
 			backdropSkin = new GUIStyle( GUIStyle.none );
 			int width_INT = (int)width;
 			int height_INT = 3;

@@ -167,10 +167,13 @@ namespace LANNETEC.OGUI
         private void Test2_OnModalReturn(DialogResult result, Type childType, object sender)
 
         {
-            // The edited property is persisted only when the dialog is confirmed with OK.
+            // The edited property is persisted only when the dialog is confirmed with OK. The
+            // dialog edited a serialized copy, so the property is read back from it first.
             if (result == DialogResult.OK)
 
             {
+                prop = Serializer.FromString<PropertyString>(((PropertyWindowInstanceSettings)sender).PropertyRecord.PropertySerialized);
+
                 Settings.Set("test_str_prop", Serializer.ToString<PropertyString>(prop));
             }
         }

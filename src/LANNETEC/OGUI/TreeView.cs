@@ -194,7 +194,7 @@ namespace LANNETEC.OGUI
                 foreach (TreeViewItem i in list)
                 {
                     // Only the first item with a matching name in depth-first order is selected,
-                    // but recursion into children continues past a match found deeper down.
+                    // the same item that FindByMachineName gives.
                     if (i.MachineName == key)
                     {
                         SetSelection(new List<int>() { i.internalTreeId });
@@ -202,8 +202,11 @@ namespace LANNETEC.OGUI
                     }
 
                     List<TreeViewItem> ch = i.GetChildren();
-                    if (ch != null)
+                    if (ch != null && FindByMachineName(key, ch) != null)
+                    {
                         SelectByMachineName(key, ch);
+                        return;
+                    }
                 }
             }
 
@@ -332,17 +335,19 @@ namespace LANNETEC.OGUI
 
         public void SetExpanded(string machineName, bool expand)
         {
-            // A machine name with no matching item throws a NullReferenceException.
-            tView.SetExpanded(tView.FindByMachineName(machineName).internalTreeId, expand);
+            // A machine name with no matching item changes nothing.
+            TreeViewItem item = tView.FindByMachineName(machineName);
+            if (item != null)
+                tView.SetExpanded(item.internalTreeId, expand);
         }
 
         public void SelectByMychineName(string key)
         {
             tView.SelectByMachineName(key);
-            // The selected item and the reported item come from separate searches, and an unknown
-            // key throws when the event handler is present.
+            // The selected item and the reported item come from separate searches; an unknown key
+            // raises no event.
             _lastSelected = tView.FindByMachineName(key);
-            if (OnSelectionChange != null)
+            if (OnSelectionChange != null && _lastSelected != null)
                 OnSelectionChange(this, _lastSelected.MachineName, _lastSelected.DisplayName, _lastSelected.internalTreeId);
         }
 
@@ -350,7 +355,7 @@ namespace LANNETEC.OGUI
         {
             tView.SetSelection(new List<int> {id});
             _lastSelected = tView.FindById(id);
-            if (OnSelectionChange != null)
+            if (OnSelectionChange != null && _lastSelected != null)
                 OnSelectionChange(this, _lastSelected.MachineName, _lastSelected.DisplayName, _lastSelected.internalTreeId);
         }
 
@@ -383,6 +388,8 @@ namespace LANNETEC.OGUI
             item.Parent = parent;
             if(parent == null)
                 tView.itemsRoot.Add(item);
+            else
+                tView.itemsRoot.Remove(item);
         }
 
         private void DrawInherited()
