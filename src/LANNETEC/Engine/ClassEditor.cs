@@ -628,7 +628,6 @@ namespace LANNETEC.Engine
         {
             TreeView.TreeViewItem t = hierarchyTreeView.SelectedItem;
             if (t == null) return;
-            lastSelectedBackupId = t.internalTreeId;
             ClassRecord d = ClassManager.GetClassByMachineName(t.MachineName);
             if (d != null)
             {
